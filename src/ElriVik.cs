@@ -253,6 +253,9 @@ namespace ElriVik
             catch (Exception exp)
             {
                 WriteErrorLogs(Common.GetCurrentPath, "Error bgWorkerCheckProfile_DoWork: " + exp.ToString());
+                // A failed pass, such as a missing profiles folder, waits the usual minute before
+                // RunWorkerCompleted restarts the worker.
+                Thread.Sleep(60 * 1000);
             }
         }
 
@@ -451,8 +454,8 @@ namespace ElriVik
                                 }
                             }
                         }
-                        // The whole batch runs concurrently, and all of it appends to the same
-                        // buffer and counter.
+                        // The whole batch runs concurrently. Appends to the shared buffer and
+                        // counter are made under a lock on the batch list.
                         Parallel.ForEach(lstFileNames, new ParallelOptions()
                         {
                             MaxDegreeOfParallelism = 20
@@ -557,30 +560,33 @@ namespace ElriVik
                                         // time, server and profile id elements, which GetQuery
                                         // later reads back through PatternCollection.
                                         string strPs = string.Format("<ps><fp>{0}</fp><lmdt>{1}</lmdt><lat>{2}</lat><srv>{3}</srv><pr>{4}</pr>", strFileLogicalPath, strLastModTime, strLastAccessedTime, strFileToScan.Item3, strFileToScan.Item2);
-                                        // Each file becomes exactly one line, so a cache file
-                                        // holds one XML document per line.
-                                        strInterimFileContent = strInterimFileContent + strProfile.Replace("<ps>", strPs) + Environment.NewLine;
-                                        string strCacheFilePath;
-                                        // nFileCount starts at 1, so this flush happens after 99
-                                        // accumulated records, not 100. A successful write resets
-                                        // the buffer. If the write fails, the buffer is kept and
-                                        // retried at the next flush.
-                                        if (nFileCount == 100)
+                                        lock (lstFileNames)
                                         {
-                                            strCacheFilePath = CommitToFile(strInterimFileContent);
-                                            if (strCacheFilePath != null)
+                                            // Each file becomes exactly one line, so a cache file
+                                            // holds one XML document per line.
+                                            strInterimFileContent = strInterimFileContent + strProfile.Replace("<ps>", strPs) + Environment.NewLine;
+                                            string strCacheFilePath;
+                                            // nFileCount starts at 1, so this flush happens after 99
+                                            // accumulated records, not 100. A successful write resets
+                                            // the buffer. If the write fails, the buffer is kept and
+                                            // retried at the next flush.
+                                            if (nFileCount == 100)
                                             {
-                                                lock (_insertQueryWaitingList.Value)
+                                                strCacheFilePath = CommitToFile(strInterimFileContent);
+                                                if (strCacheFilePath != null)
                                                 {
-                                                    _insertQueryWaitingList.Value.Enqueue(strCacheFilePath);
+                                                    lock (_insertQueryWaitingList.Value)
+                                                    {
+                                                        _insertQueryWaitingList.Value.Enqueue(strCacheFilePath);
+                                                    }
+                                                    strInterimFileContent = string.Empty;
+                                                    GC.Collect();
                                                 }
-                                                strInterimFileContent = string.Empty;
-                                                GC.Collect();
+                                                nFileCount = 1;
+                                                return;
                                             }
-                                            nFileCount = 1;
-                                            return;
+                                            nFileCount++;
                                         }
-                                        nFileCount++;
                                     }
                                 }
                             }
