@@ -62,8 +62,6 @@ namespace ElriVik
             _filesToScanList = new Lazy<WaitingQueue<Tuple<string, string, string>>>();
             _insertQueryWaitingList = new Lazy<WaitingQueue<string>>();
             bgWorkerCheckProfile.RunWorkerAsync();
-            Thread t1 = new Thread(new ThreadStart(EnumerateFilesInFolders));
-            t1.Start();
             // Cache files left from earlier runs are queued before the scan worker starts, so they
             // reach the database ahead of new batches.
             Thread t2 = new Thread(new ThreadStart(EnumDumpFilesAndStart));
